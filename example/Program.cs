@@ -14,7 +14,7 @@ namespace draveVo.Utillities.WebBrowser.Example
 		public static void Main(string[] args)
 		{
 			Application.EnableVisualStyles();
-			Form oForm = new Form { Text = "ucWebBrowserWebView2", Width = 1000, Height = 700 };
+			Form oForm = new Form { Text = "ucWebBrowserWebView2", Width = 1200, Height = 700 };
 			ucWebBrowserWebView2 oBrowser = new ucWebBrowserWebView2 { Dock = DockStyle.Fill, ShowToolStrip = true };
 			oBrowser.ItemChanged += (url, title, sender) => Console.WriteLine("ItemChanged: " + url + " | " + title);
 			oBrowser.NavigationCompleted += (sender, e, content) => Console.WriteLine("NavigationCompleted: " + content);

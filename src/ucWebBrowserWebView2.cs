@@ -187,7 +187,8 @@ namespace draveVo.Utillities.WebBrowser
 			get { return this._Source; }
 			set
 			{
-				// Before the control exists, the value is only stored in _Source.
+				// Before the control exists, the value is stored in _Source and loaded once the
+				// engine is ready.
 				if (this.oWebView2 != null)
 				{
 					this.oWebView2.Source = value;
@@ -280,9 +281,25 @@ namespace draveVo.Utillities.WebBrowser
 
 				this.pnlMain.Controls.Add(this.oWebView2);
 
+				// 初始化 WebView2：在 EnsureCoreWebView2Async 之前加入，才不會錯過完成事件
+				this.oWebView2.CoreWebView2InitializationCompleted += oWebView21_CoreWebView2InitializationCompleted;
+
+				// The address that Navigate or Source was given before oWebView2 existed.
+				string strEarlyUrl = this.strCurLoadUrl;
+				Uri oEarlySource = this._Source;
+
 				// CoreWebView2 stays null until this await completes. Navigate and the button
 				// handlers check for that.
 				await this.oWebView2.EnsureCoreWebView2Async(oCoreWebView2EnvironmentOptions);
+
+				if (strEarlyUrl != "")
+				{
+					this.Navigate(strEarlyUrl);
+				}
+				else if (oEarlySource != null)
+				{
+					this.oWebView2.Source = oEarlySource;
+				}
 
 				// 加入WebView2事件處理
 				this.oWebView2.WebMessageReceived += WebView2_WebMessageReceived;
@@ -464,9 +481,6 @@ namespace draveVo.Utillities.WebBrowser
 				{
 					SetControlText(cmbUrl, oWebView2.Source.ToString());
 				}
-
-				// 初始化 WebView2
-				oWebView2.CoreWebView2InitializationCompleted += oWebView21_CoreWebView2InitializationCompleted;
 			}
 			catch (Exception ex)
 			{
@@ -1490,7 +1504,11 @@ namespace draveVo.Utillities.WebBrowser
 
 				this.strCurLoadUrl = address;
 
-				if (this.oWebView2.InvokeRequired)
+				if (this.oWebView2 == null)
+				{
+					// 引擎尚未建立：CreateWebView2 在初始化完成後載入 strCurLoadUrl
+				}
+				else if (this.oWebView2.InvokeRequired)
 				{
 					oWebView2.Invoke(new Action(() =>
 					{

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -54,9 +55,18 @@ namespace draveVo.Utillities.WebBrowser.Tests
 		}
 
 		// What WinForms does on a click or a key press: the control's protected On... method.
-		public static void Raise(Control oControl, string strMethod, EventArgs e)
+		public static void Raise(object oControl, string strMethod, EventArgs e)
 		{
 			oControl.GetType().GetMethod(strMethod, BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { e.GetType() }, null).Invoke(oControl, new object[] { e });
+		}
+
+		public static async Task Until(Func<bool> oCondition)
+		{
+			for (int i = 0; i < 750 && !oCondition(); i++)
+			{
+				await Task.Delay(20);
+			}
+			Assert.True(oCondition(), "timed out");
 		}
 
 		public static async Task<T> Within<T>(Task<T> oTask)
@@ -95,6 +105,9 @@ namespace draveVo.Utillities.WebBrowser.Tests
 
 		private static SynchronizationContext StartUi()
 		{
+			// Under Mono, HttpListener's request parsing fails once AngleSharp (in the stand-in) has
+			// registered the Windows code page provider; it is readied before that.
+			RuntimeHelpers.RunClassConstructor(typeof(HttpListener).Assembly.GetType("System.Net.HttpListenerRequestUriBuilder").TypeHandle);
 			TaskCompletionSource<SynchronizationContext> oReady = new TaskCompletionSource<SynchronizationContext>();
 			Thread oThread = new Thread(() =>
 			{
