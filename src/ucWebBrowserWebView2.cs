@@ -173,8 +173,8 @@ namespace draveVo.Utillities.WebBrowser
 		/// </summary>
 		public int ZoomFactor
 		{
-			// The default of -1 is never applied to the engine by this class. The control itself
-			// starts with a zoom of 1.
+			// Given to the engine control once the engine is ready. The default of -1 means not
+			// set and leaves the control's zoom at 1.
 			get { return this._zoomFactor; }
 			set { this._zoomFactor = value; }
 		}
@@ -603,6 +603,11 @@ namespace draveVo.Utillities.WebBrowser
 
 				}
 
+				if (oWebView2 != null && this.ZoomFactor > 0)
+				{
+					oWebView2.ZoomFactor = this.ZoomFactor;
+				}
+
 				// 加入導航事件處理
 				if (oWebView2 != null && oWebView2.CoreWebView2 != null)
 				{
@@ -613,6 +618,7 @@ namespace draveVo.Utillities.WebBrowser
 				{
 					oWebView2.CoreWebView2.NavigationStarting += CoreWebView2_NavigationStarting;
 					oWebView2.CoreWebView2.ProcessFailed += CoreWebView2_ProcessFailed;
+					oWebView2.CoreWebView2.DOMContentLoaded += WebView_DOMContentLoaded;
 				}
 
 				if (this.AllowPreviewKeyDown && this.oWebView2 != null && this.oWebView2.CoreWebView2 != null)

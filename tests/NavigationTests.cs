@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using Microsoft.Web.WebView2.Core;
 using Xunit;
@@ -66,6 +67,23 @@ namespace draveVo.Utillities.WebBrowser.Tests
 		}
 
 		[Fact]
+		public void ActivatedIsRaisedWhenAPageHasLoaded()
+		{
+			using (Server oServer = new Server())
+			{
+				Host.Run(async () =>
+				{
+					TaskCompletionSource<bool> oActivated = new TaskCompletionSource<bool>();
+					using (Host oHost = new Host(o => o.Activated += () => oActivated.TrySetResult(true)))
+					{
+						oHost.oBrowser.Navigate(oServer.strRoot);
+						Assert.True(await Host.Within(oActivated.Task));
+					}
+				});
+			}
+		}
+
+		[Fact]
 		public void NavigationToNothingReportsNavigationFailed()
 		{
 			Host.Run(async () =>
@@ -84,8 +102,14 @@ namespace draveVo.Utillities.WebBrowser.Tests
 		{
 			Host.Run(async () =>
 			{
+				using (Host oHost = new Host())
+				{
+					await Host.Until(() => oHost.oBrowser.WebView2?.CoreWebView2 != null);
+					Assert.Equal(1, oHost.oBrowser.WebView2.ZoomFactor);
+				}
 				using (Host oHost = new Host(o =>
 				{
+					o.ZoomFactor = 2;
 					o.AllowZoom = false;
 					o.AllowRightClick = false;
 					o.AllowDevToolsEnabled = false;
@@ -102,6 +126,7 @@ namespace draveVo.Utillities.WebBrowser.Tests
 					Assert.True(oSettings.AreDefaultScriptDialogsEnabled);
 					Assert.False(oSettings.IsWebMessageEnabled);
 					Assert.True(oSettings.IsStatusBarEnabled);
+					Assert.Equal(2, oHost.oBrowser.WebView2.ZoomFactor);
 				}
 			});
 		}
