@@ -549,7 +549,7 @@ namespace draveVo.Utillities.WebBrowser
 					if (oCoreWebView2CookieManager != null)
 					{
 						// An empty name deletes all cookies in the shared profile. A non-empty
-						// name looks only at the first cookie with that name.
+						// name deletes only the first cookie with that name.
 						if (strCookieName != "")
 						{
 							//获取所有 cookies
@@ -561,7 +561,7 @@ namespace draveVo.Utillities.WebBrowser
 								{
 									if (!string.IsNullOrEmpty(strCookieName) && cookie.Name == strCookieName)
 									{
-										cookie.Value = null;
+										oCoreWebView2CookieManager.DeleteCookie(cookie);
 										break;
 									}
 								}

@@ -186,7 +186,11 @@ function __dispatch(t, k) { (__listeners[t] || []).forEach(function (f) { f({ ty
 							oRequest.Headers.TryAddWithoutValidation(kvp.Key, kvp.Value);
 						}
 					}
-					oRequest.Headers.TryAddWithoutValidation("Cookie", oEnvironment.oCookies.GetCookieHeader(oRequest.RequestUri));
+					string strCookies = oEnvironment.oCookies.GetCookieHeader(oRequest.RequestUri);
+					if (strCookies != "")
+					{
+						oRequest.Headers.TryAddWithoutValidation("Cookie", strCookies);
+					}
 					using (HttpResponseMessage oResponse = await oEnvironment.oHttpClient.SendAsync(oRequest, oCancel.Token))
 					{
 						Uri oFinal = oResponse.RequestMessage.RequestUri;
