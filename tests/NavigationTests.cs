@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Threading.Tasks;
@@ -78,6 +79,28 @@ namespace draveVo.Utillities.WebBrowser.Tests
 					{
 						oHost.oBrowser.Navigate(oServer.strRoot);
 						Assert.True(await Host.Within(oActivated.Task));
+					}
+				});
+			}
+		}
+
+		[Fact]
+		public void CustomHeadersAreSentAndThePaymentAddressIsReplaced()
+		{
+			using (Server oServer = new Server())
+			{
+				Host.Run(async () =>
+				{
+					using (Host oHost = new Host(o =>
+					{
+						o.CustomHeaders = new Dictionary<string, string> { { "X-Custom", "yes" } };
+						o.Navigate(oServer.strRoot + "shop/null/dravalix-pro/payment?id=1");
+					}))
+					{
+						Assert.Equal("page /Program/dravalix-pro/package", await oHost.NextPage());
+						Assert.Equal(oServer.strRoot + "Program/dravalix-pro/package", oHost.oBrowser.Url);
+						Assert.Empty(oServer.Requests("/shop/null/dravalix-pro/payment"));
+						Assert.Equal("yes", oServer.Requests("/Program/dravalix-pro/package")[0].Headers["X-Custom"]);
 					}
 				});
 			}
