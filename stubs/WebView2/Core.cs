@@ -107,7 +107,7 @@ function __dispatch(t, k) { (__listeners[t] || []).forEach(function (f) { f({ ty
 			if (CanGoBack)
 			{
 				iHistory--;
-				Load(lstHistory[iHistory][0], lstHistory[iHistory][1], false);
+				LoadEntry();
 			}
 		}
 
@@ -116,7 +116,7 @@ function __dispatch(t, k) { (__listeners[t] || []).forEach(function (f) { f({ ty
 			if (CanGoForward)
 			{
 				iHistory++;
-				Load(lstHistory[iHistory][0], lstHistory[iHistory][1], false);
+				LoadEntry();
 			}
 		}
 
@@ -124,8 +124,13 @@ function __dispatch(t, k) { (__listeners[t] || []).forEach(function (f) { f({ ty
 		{
 			if (iHistory >= 0)
 			{
-				Load(lstHistory[iHistory][0], lstHistory[iHistory][1], false);
+				LoadEntry();
 			}
+		}
+
+		private void LoadEntry()
+		{
+			Load(lstHistory[iHistory][0], lstHistory[iHistory][1], false);
 		}
 
 		public void Stop()
