@@ -54,6 +54,11 @@ namespace draveVo.Utillities.WebBrowser.Tests
 			return Within((oError = new TaskCompletionSource<string>()).Task);
 		}
 
+		public Task EngineReady()
+		{
+			return Until(() => oBrowser.WebView2?.CoreWebView2 != null);
+		}
+
 		// What WinForms does on a click or a key press: the control's protected On... method.
 		public static void Raise(object oControl, string strMethod, EventArgs e)
 		{

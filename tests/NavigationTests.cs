@@ -127,7 +127,7 @@ namespace draveVo.Utillities.WebBrowser.Tests
 			{
 				using (Host oHost = new Host())
 				{
-					await Host.Until(() => oHost.oBrowser.WebView2?.CoreWebView2 != null);
+					await oHost.EngineReady();
 					Assert.Equal(1, oHost.oBrowser.WebView2.ZoomFactor);
 				}
 				using (Host oHost = new Host(o =>
@@ -141,7 +141,7 @@ namespace draveVo.Utillities.WebBrowser.Tests
 					o.IsStatusBarEnabled = true;
 				}))
 				{
-					await Host.Until(() => oHost.oBrowser.WebView2?.CoreWebView2 != null);
+					await oHost.EngineReady();
 					CoreWebView2Settings oSettings = oHost.oBrowser.WebView2.CoreWebView2.Settings;
 					Assert.False(oSettings.IsZoomControlEnabled);
 					Assert.False(oSettings.AreDefaultContextMenusEnabled);

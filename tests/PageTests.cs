@@ -14,7 +14,7 @@ namespace draveVo.Utillities.WebBrowser.Tests
 			{
 				using (Host oHost = new Host())
 				{
-					await Host.Until(() => oHost.oBrowser.WebView2?.CoreWebView2 != null);
+					await oHost.EngineReady();
 					oHost.oBrowser.SetDocumentText("<html><body><p>Given text</p></body></html>");
 					Assert.Equal("Given text", await oHost.NextPage());
 				}
@@ -84,7 +84,7 @@ namespace draveVo.Utillities.WebBrowser.Tests
 				TaskCompletionSource<string> oMessage = new TaskCompletionSource<string>();
 				using (Host oHost = new Host(o => o.WebMessageReceived += (sender, e) => oMessage.TrySetResult(e.TryGetWebMessageAsString())))
 				{
-					await Host.Until(() => oHost.oBrowser.WebView2?.CoreWebView2 != null);
+					await oHost.EngineReady();
 					oHost.oBrowser.ExecuteScript("window.chrome.webview.postMessage(document.title + 'script ran')");
 					Assert.Equal("script ran", await Host.Within(oMessage.Task));
 
@@ -104,7 +104,7 @@ namespace draveVo.Utillities.WebBrowser.Tests
 				{
 					using (Host oHost = new Host())
 					{
-						await Host.Until(() => oHost.oBrowser.WebView2?.CoreWebView2 != null);
+						await oHost.EngineReady();
 						oHost.oBrowser.SetBackColor(Color.LightBlue);
 						Assert.Equal(Color.LightBlue, oHost.oBrowser.BackColor);
 						Assert.Equal(Color.LightBlue, oHost.oBrowser.WebView2.BackColor);
