@@ -106,8 +106,12 @@ namespace draveVo.Utillities.WebBrowser
 			{
 				this.BackColor = oColor;
 				// The same color is given to the engine control so the panel and the page area
-				// match. NavigationStarting copies BackColor again on every navigation.
-				this.oWebView2.BackColor = oColor;
+				// match. NavigationStarting copies BackColor again on every navigation, the
+				// first one included when the engine control does not exist yet.
+				if (this.oWebView2 != null)
+				{
+					this.oWebView2.BackColor = oColor;
+				}
 			}
 			catch (Exception ex)
 			{
@@ -758,9 +762,10 @@ namespace draveVo.Utillities.WebBrowser
 		{
 			try
 			{
-				// Marking the request handled means the engine opens no window of its own. The
-				// address is passed to the host through ClickOpenLinkNewWindow instead.
-				e.Handled = true;
+				// Unless AllowNewWindowRequest is set, the request is marked handled and the engine
+				// opens no window of its own. The address is passed to the host through
+				// ClickOpenLinkNewWindow either way.
+				e.Handled = !this.AllowNewWindowRequest;
 
 				HandleNewWindowRequestedAsync(e);
 			}
@@ -1176,7 +1181,7 @@ namespace draveVo.Utillities.WebBrowser
 				if (this.InvokeRequired)
 				{
 					SetControlForeColorHandler method = new SetControlForeColorHandler(SetControlForeColorProcess);
-					method(oitem, oColor);
+					this.Invoke(method, new object[] { oitem, oColor });
 				}
 				else
 				{
@@ -1197,7 +1202,7 @@ namespace draveVo.Utillities.WebBrowser
 				if (this.InvokeRequired)
 				{
 					SetControlBackColorHandler method = new SetControlBackColorHandler(SetControlBackColorProcess);
-					method(oitem, oColor);
+					this.Invoke(method, new object[] { oitem, oColor });
 				}
 				else
 				{
@@ -1218,7 +1223,7 @@ namespace draveVo.Utillities.WebBrowser
 				if (this.InvokeRequired)
 				{
 					SetControlTextHandler method = new SetControlTextHandler(SetControlTextProcess);
-					method(oitem, strRet);
+					this.Invoke(method, new object[] { oitem, strRet });
 				}
 				else
 				{
@@ -1278,9 +1283,9 @@ namespace draveVo.Utillities.WebBrowser
 
 					SetControlText(cmbUrl, strUrl);
 
-					// Waiting 500 ms inside the page before reading its text lets content that
-					// renders late be included.
-					await this.oWebView2.CoreWebView2.ExecuteScriptAsync("await new Promise(r => setTimeout(r, 500));");
+					// Waiting 500 ms before reading the page's text lets content that renders late be
+					// included.
+					await Task.Delay(500);
 
 					await GetWebContentAsync(sender, e);
 				}

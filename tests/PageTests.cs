@@ -102,13 +102,23 @@ namespace draveVo.Utillities.WebBrowser.Tests
 			{
 				Host.Run(async () =>
 				{
-					using (Host oHost = new Host())
+					string strError = null;
+					using (Host oHost = new Host(o =>
 					{
-						await oHost.EngineReady();
+						o.SendErrorMsg += (method, message) => strError = message;
+						o.SetBackColor(Color.LightGreen);
+					}))
+					{
+						Assert.Equal(Color.LightGreen, oHost.oBrowser.BackColor);
+						oHost.oBrowser.Navigate(oServer.strRoot);
+						await oHost.NextPage();
+						Assert.Equal(Color.LightGreen, oHost.oBrowser.WebView2.BackColor);
+						Assert.Null(strError);
+
 						oHost.oBrowser.SetBackColor(Color.LightBlue);
 						Assert.Equal(Color.LightBlue, oHost.oBrowser.BackColor);
 						Assert.Equal(Color.LightBlue, oHost.oBrowser.WebView2.BackColor);
-						oHost.oBrowser.Navigate(oServer.strRoot);
+						oHost.oBrowser.Navigate(oServer.strRoot + "again");
 						await oHost.NextPage();
 						Assert.Equal(Color.LightBlue, oHost.oBrowser.WebView2.BackColor);
 					}
