@@ -77,9 +77,9 @@ namespace draveVo.Utillities.WebBrowser
 
 				Name = "";
 
-				this.Load += wcWebBrowserWebView2_Load;
+				this.Load += ucWebBrowserWebView2_Load;
 
-				this.Resize += wcWebBrowserWebView2_Resize;
+				this.Resize += ucWebBrowserWebView2_Resize;
 			}
 			catch (Exception ex)
 			{
@@ -286,7 +286,7 @@ namespace draveVo.Utillities.WebBrowser
 				this.pnlMain.Controls.Add(this.oWebView2);
 
 				// 初始化 WebView2：在 EnsureCoreWebView2Async 之前加入，才不會錯過完成事件
-				this.oWebView2.CoreWebView2InitializationCompleted += oWebView21_CoreWebView2InitializationCompleted;
+				this.oWebView2.CoreWebView2InitializationCompleted += oWebView2_CoreWebView2InitializationCompleted;
 
 				// The address that Navigate or Source was given before oWebView2 existed.
 				string strEarlyUrl = this.strCurLoadUrl;
@@ -373,7 +373,7 @@ namespace draveVo.Utillities.WebBrowser
 			return "";
 		}
 
-		private void wcWebBrowserWebView2_Resize(object sender, EventArgs e)
+		private void ucWebBrowserWebView2_Resize(object sender, EventArgs e)
 		{
 			try
 			{
@@ -390,7 +390,7 @@ namespace draveVo.Utillities.WebBrowser
 			}
 		}
 
-		private void wcWebBrowserWebView2_Load(object sender, EventArgs e)
+		private void ucWebBrowserWebView2_Load(object sender, EventArgs e)
 		{
 			try
 			{
@@ -584,7 +584,7 @@ namespace draveVo.Utillities.WebBrowser
 			}
 		}
 
-		private void oWebView21_CoreWebView2InitializationCompleted(object sender, CoreWebView2InitializationCompletedEventArgs e)
+		private void oWebView2_CoreWebView2InitializationCompleted(object sender, CoreWebView2InitializationCompletedEventArgs e)
 		{
 			try
 			{
