@@ -268,7 +268,7 @@ namespace draveVo.Utillities.WebBrowser
 					Directory.CreateDirectory(UserDataFolder);
 				}
 				// The null first argument lets the library choose the installed WebView2 runtime.
-				var oCoreWebView2EnvironmentOptions = await CoreWebView2Environment.CreateAsync(null, UserDataFolder, null);
+				var oCoreWebView2Environment = await CoreWebView2Environment.CreateAsync(null, UserDataFolder, null);
 
 				// 初始化 WebView2 控制項
 				this.oWebView2 = new Microsoft.Web.WebView2.WinForms.WebView2
@@ -294,7 +294,7 @@ namespace draveVo.Utillities.WebBrowser
 
 				// CoreWebView2 stays null until this await completes. Navigate and the button
 				// handlers check for that.
-				await this.oWebView2.EnsureCoreWebView2Async(oCoreWebView2EnvironmentOptions);
+				await this.oWebView2.EnsureCoreWebView2Async(oCoreWebView2Environment);
 
 				if (strEarlyUrl != "")
 				{
@@ -767,7 +767,7 @@ namespace draveVo.Utillities.WebBrowser
 				// ClickOpenLinkNewWindow either way.
 				e.Handled = !this.AllowNewWindowRequest;
 
-				HandleNewWindowRequestedAsync(e);
+				HandleNewWindowRequested(e);
 			}
 			catch (Exception ex)
 			{
@@ -775,7 +775,7 @@ namespace draveVo.Utillities.WebBrowser
 			}
 		}
 
-		private void HandleNewWindowRequestedAsync(CoreWebView2NewWindowRequestedEventArgs e)
+		private void HandleNewWindowRequested(CoreWebView2NewWindowRequestedEventArgs e)
 		{
 			string strUrl = "";
 
@@ -946,15 +946,15 @@ namespace draveVo.Utillities.WebBrowser
 			{
 				// The address box never gets narrower than 300 pixels. With the designer sizes,
 				// 1143 - (46+56+74+55+70+64+56) - 80 = 642.
-				double dIntegratedComboboxWidth = 300;
+				double dMinComboboxWidth = 300;
 				// 下拉選單連網址列不要佔用太寬
 				double dComboboxWidth = 0;
 				dComboboxWidth = (this.tsTopMenu.Width - this.btnGo.Width - this.btnBack.Width
 								- this.btnForward.Width - this.btnStop.Width - this.btnRefresh.Width
 								- this.btnHome.Width - this.btnPrint.Width - 80);
-				if (dComboboxWidth < dIntegratedComboboxWidth)
+				if (dComboboxWidth < dMinComboboxWidth)
 				{
-					dComboboxWidth = dIntegratedComboboxWidth;
+					dComboboxWidth = dMinComboboxWidth;
 				}
 
 				cmbUrl.Width = (int)dComboboxWidth;
@@ -1102,7 +1102,7 @@ namespace draveVo.Utillities.WebBrowser
 			}
 		}
 
-		private void SetComboxBoxCustomSource(List<string> urls)
+		private void SetComboBoxCustomSource(List<string> urls)
 		{
 			try
 			{
@@ -1365,7 +1365,7 @@ namespace draveVo.Utillities.WebBrowser
 				{
 					// This runs on the worker thread. SetComboBoxCustomSourceProcess moves the
 					// change to the UI thread.
-					SetComboxBoxCustomSource(urls);
+					SetComboBoxCustomSource(urls);
 				}
 			}
 			catch (Exception ex)
