@@ -481,7 +481,7 @@ namespace draveVo.Utillities.WebBrowser
 				this.btnForward.Enabled = false;
 
 				// 設定 WebView2 的初始網址
-				if ((oWebView2 != null) && (oWebView2.Source != null) && oWebView2.Source != null)
+				if ((oWebView2 != null) && (oWebView2.Source != null))
 				{
 					SetControlText(cmbUrl, oWebView2.Source.ToString());
 				}
